@@ -107,13 +107,14 @@ namespace CytaTor.Tests
         [Fact]
         public void FromJSONReadsStringsAndStreams()
         {
-            var stream = new MemoryStream(Encoding.UTF8.GetBytes(Json));
+            Func<MemoryStream> jsonStream = () => new MemoryStream(Encoding.UTF8.GetBytes(Json));
+            var stream = jsonStream();
 
             Assert.Equal(3, Json.FromJSON<Reply>().Count);
             Assert.Equal("n", stream.FromJSON<Reply>(typeof(Reply)).Name);
             Assert.False(stream.CanRead);
-            Assert.IsType<Reply>(new MemoryStream(Encoding.UTF8.GetBytes(Json)).FromJSON(typeof(Reply)));
-            Assert.Throws<InvalidCastException>(() => new MemoryStream(Encoding.UTF8.GetBytes(Json)).FromJSON<string>(typeof(Reply)));
+            Assert.IsType<Reply>(jsonStream().FromJSON(typeof(Reply)));
+            Assert.Throws<InvalidCastException>(() => jsonStream().FromJSON<string>(typeof(Reply)));
         }
     }
 }
