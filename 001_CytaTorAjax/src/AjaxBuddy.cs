@@ -85,9 +85,15 @@ namespace CytaTor.Ajax
 
         protected static void HandleSuccess<TResponseType>(OpenReadCompletedEventArgs e, RequestState<TResponseType> state)
         {
-            // A JSON parse error here is thrown from the completion handler; it does not reach the
-            // failure callback.
-            var data = e.Result.FromJSON<TResponseType>(typeof(TResponseType));
+            // A reply that is not valid JSON for TResponseType goes to the failure callback, as a
+            // request error does.
+            TResponseType data;
+            try { data = e.Result.FromJSON<TResponseType>(typeof(TResponseType)); }
+            catch (Exception ex)
+            {
+                if (state.Options.FailureCallback != null) { state.Options.FailureCallback(ex, state.Options.State); }
+                return;
+            }
             state.Options.Callback(data, state.Options.State);
         }
 

@@ -102,6 +102,16 @@ namespace CytaTor.Tests
                 Assert.Equal("state", done.Task.Result.Item2);
                 Assert.False(succeeded);
             }
+
+            using (var server = new JsonListener(200, "not json"))
+            {
+                var done = new TaskCompletionSource<Exception>();
+
+                new AjaxBuddy().Get<Reply>(server.Address, null, (r, s) => { }, (e, s) => done.SetResult(e), null);
+
+                Assert.True(done.Task.Wait(Wait));
+                Assert.IsType<Newtonsoft.Json.JsonReaderException>(done.Task.Result);
+            }
         }
 
         [Fact]
