@@ -45,8 +45,7 @@ namespace CytaTor.Ajax
         {
             // A null dictionary leaves the URI unchanged, so callers may pass null when there are
             // no query values.
-            var uri = (parameters == null) ? requestUri : requestUri.AppendQueryValues(parameters);
-            return uri;
+            return (parameters == null) ? requestUri : requestUri.AppendQueryValues(parameters);
         }
 
         protected static void DoRequest<TResponseType>(Uri uri, RequestState<TResponseType> stateObject)
