@@ -20,13 +20,11 @@ namespace CytaTor.Ajax
         /// </summary>
         public static T FromJSON<T>(this Stream jsonStream, Type objectType)
         {
-            var toReturn = default(T);
             using (var streamReader = new StreamReader(jsonStream))
             {
                 var serializer = new JsonSerializer();
-                toReturn = (T)serializer.Deserialize(streamReader, objectType);
+                return (T)serializer.Deserialize(streamReader, objectType);
             }
-            return toReturn;
         }
 
         /// <summary>
@@ -34,13 +32,11 @@ namespace CytaTor.Ajax
         /// </summary>
         public static object FromJSON(this Stream jsonStream, Type resultType)
         {
-            var toReturn = default(object);
             using (var streamReader = new StreamReader(jsonStream))
             {
                 var serializer = new JsonSerializer();
-                toReturn = serializer.Deserialize(streamReader, resultType);
+                return serializer.Deserialize(streamReader, resultType);
             }
-            return toReturn;
         }
     }
 }
