@@ -86,7 +86,7 @@ namespace CytaTor.UriBuddy
 			
 			// Joins parameters in enumeration order, with the separator only between items. For
 			// pairs a=1 and b=2 with "&" the result is "a=1&b=2", with no leading "?".
-			return queryParams.Aggregate((forming, ours) => forming + seperator + ours);
+			return queryParams.Aggregate((query, param) => query + seperator + param);
 		}
 		
 		public static string ToQueryString(this IEnumerable<KeyValuePair<string, string>> list, string seperator, UrlEncoderOptions options)
